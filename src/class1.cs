@@ -109,7 +109,7 @@ namespace quavavio.eu.Libraries
                     {
                         if (exception is XmlValidationException)
                             throw exception;
-                        throw new Exception("Couldn't open file: " + m_xsdfile + "\r\n\r\nEither you do not have access to read the file or the file has been deleted since it was entered in the textbox. Rechoose a file and try again. If it continues to fail, contact the author of the program found in the readme.html file.\r\n\r\nException: \r\n\r\n" + exception.Message);
+                        throw new XmlValidationException("Couldn't open file: " + m_xsdfile + "\r\n\r\nEither you do not have access to read the file or the file has been deleted since it was entered in the textbox. Rechoose a file and try again. If it continues to fail, contact the author of the program found in the readme.html file.\r\n\r\nException: \r\n\r\n" + exception.Message);
                     }
                     stream.Close();
                 }

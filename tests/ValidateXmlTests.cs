@@ -48,5 +48,13 @@ namespace quavavio.eu.Libraries.Tests
             Exception exception = Assert.ThrowsAny<Exception>(() => new ValidateXml(DataFile("missing.xml"), DataFile("order.xsd")).ValidateXML());
             Assert.StartsWith("Couldn't open file: " + DataFile("missing.xml") + "\r\n", exception.Message);
         }
+
+        [Fact]
+        public void ValidateXMLNamesTheSchemaOnceWhenItCannotBeOpened()
+        {
+            Exception exception = Assert.ThrowsAny<Exception>(() => new ValidateXml(DataFile("valid.xml"), DataFile("missing.xsd")).ValidateXML());
+            Assert.StartsWith("Couldn't open file: " + DataFile("missing.xsd") + "\r\n", exception.Message);
+            Assert.DoesNotContain("Couldn't open file: " + DataFile("valid.xml"), exception.Message);
+        }
     }
 }
