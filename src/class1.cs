@@ -70,6 +70,8 @@ namespace quavavio.eu.Libraries
 
         public string ValidateXML()
         {
+            // Each run collects only its own messages.
+            validationresult = null;
             try
             {
                 using (FileStream stream = System.IO.File.Open(m_xmlfile, FileMode.Open, FileAccess.Read))
@@ -114,8 +116,7 @@ namespace quavavio.eu.Libraries
                     stream.Close();
                 }
 
-                // The field is never reset, so calling this again on the same instance appends to
-                // the earlier messages.
+                // Null means the file validated without a message.
                 return validationresult;
             }
             catch (Exception exception)

@@ -35,6 +35,13 @@ namespace quavavio.eu.Libraries.Tests
         }
 
         [Fact]
+        public void ValidateXMLCalledAgainReturnsOnlyItsOwnMessages()
+        {
+            ValidateXml validator = new ValidateXml(DataFile("invalid.xml"), DataFile("order.xsd"));
+            Assert.Equal(validator.ValidateXML(), validator.ValidateXML());
+        }
+
+        [Fact]
         public void ValidateXMLThrowsTheInternalErrorForMalformedXml()
         {
             Exception exception = Assert.ThrowsAny<Exception>(() => new ValidateXml(DataFile("malformed.xml"), DataFile("order.xsd")).ValidateXML());
