@@ -50,7 +50,7 @@ namespace quavavio.eu.Libraries.Tests
         }
 
         [Fact]
-        public void ValidateXMLThrowsCouldNotOpenForAMissingXmlDataFile()
+        public void ValidateXMLThrowsCouldNotOpenForAMissingXmlFile()
         {
             Exception exception = Assert.ThrowsAny<Exception>(() => new ValidateXml(DataFile("missing.xml"), DataFile("order.xsd")).ValidateXML());
             Assert.StartsWith("Couldn't open file: " + DataFile("missing.xml") + "\r\n", exception.Message);
